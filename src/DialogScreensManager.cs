@@ -60,11 +60,11 @@ public class DialogScreensManager : MonoBehaviour {
         StartDialog(dialog, null);
     }
 
-    public void StartDialog(Dialog dialog, System.Action onEnded) {
+    public void StartDialog(Dialog dialog, System.Action toDoAfter) {
         // While the defeat dialog is showing, no other dialog can replace it.
         if (currentDialog == defeatDialog) return;
         // Replacing a running dialog drops its callback and keeps the current screen index.
-        currentCallback = onEnded;
+        currentCallback = toDoAfter;
         currentDialog = dialog;
         EnableScreen();
     }
