@@ -9,11 +9,6 @@ public class CameraAnchor : MonoBehaviour
     [SerializeField]
     private float weight;
 
-    void Start()
-    {
-        CameraRig.AddAnchor(transform, weight);
-    }
-
     private void OnEnable()
     {
         try

@@ -68,6 +68,7 @@ public class GameManager : MonoBehaviour
         Instantiate(currentLevelProfile.mapPrefab);
 
         // Saved credits carry over and the level's starting credits are added on top.
+        Credits = 0;
         GetCredits(GameSave.Current.credits + currentLevelProfile.startingCredits);
 
         waveDisplayLabel.text = "";
