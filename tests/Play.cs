@@ -5,24 +5,34 @@ using UnityEngine;
 /// <summary>The start program's game in a temp folder, driven by its commands, with what it printed.</summary>
 public class Play
 {
-    readonly StringWriter output = new();
+    public readonly StringWriter Output = new();
     public readonly string Dir = Directory.CreateTempSubdirectory().FullName;
     public readonly Game Game;
 
     public Play(string save = null)
     {
         if (save != null) File.WriteAllText(Dir + "/save.json", save);
-        Host.Out = output;
+        Host.Out = Output;
         Game = new Game(Dir);
     }
 
     /// <summary>Runs the commands and returns what they printed.</summary>
     public string Do(params string[] commands)
     {
-        int start = output.GetStringBuilder().Length;
+        int start = Output.GetStringBuilder().Length;
         foreach (var c in commands) Game.Run(c);
-        return output.ToString()[start..];
+        return Output.ToString()[start..];
     }
+
+    /// <summary>Runs frames until the condition holds, for at most the given seconds of game time.</summary>
+    public bool Until(System.Func<bool> condition, float seconds)
+    {
+        for (int i = 0; i < seconds * 60; i++) { if (condition()) return true; Game.Run("wait 0.0167"); }
+        return condition();
+    }
+
+    /// <summary>Drags the shop icon at x to the ground under the pointer X Y and lets go.</summary>
+    public string Place(int iconX, int x, int y) => Do($"mouse {iconX} 80", "down", $"mouse {x} {y}", "wait 1", "up", "wait 0.1");
 
     public string Save => File.ReadAllText(Dir + "/save.json");
     public static GameObject Find(string name) => Host.Objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy);
