@@ -92,8 +92,6 @@ namespace UnityEngine
         public Vector3 lossyScale => new(new Vector3(m.M11, m.M12, m.M13).magnitude,
             new Vector3(m.M21, m.M22, m.M23).magnitude, new Vector3(m.M31, m.M32, m.M33).magnitude);
 
-        internal Vector3 MultiplyPoint(Vector3 p) => new(Num.Vector3.Transform(p.N, m));
-
         public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b) => new(b.m * a.m);
     }
 
