@@ -30,11 +30,11 @@ public class Game
         while (!Host.QuitRequested && (line = Console.ReadLine()) != null) game.Run(line);
     }
 
-    /// <summary>Starts the game on scene 0, keeping save.json in dataPath (the program's folder when null).</summary>
-    public Game(string dataPath)
+    /// <summary>Starts the game on scene 0, keeping save.json in savePath (the program's folder when null).</summary>
+    public Game(string savePath)
     {
         Host.Reset();
-        Host.DataPath = dataPath;
+        Host.PersistentDataPath = savePath;
         Host.Layers["Unit"] = UnitLayer;
         Host.Layers["Unit Place Zone"] = PlaceZone;
         Host.Scenes[0] = MainMenu;

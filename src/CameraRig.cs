@@ -41,6 +41,8 @@ public class CameraRig : MonoBehaviour
         // weight of 1.
         foreach (var anchor in pullers)
         {
+            // A destroyed target stays listed while it fades out, and adds nothing.
+            if (!anchor.target) continue;
             position += anchor.target.position * anchor.weight;
             totalWeight += anchor.weight;
         }
@@ -90,7 +92,7 @@ public class CameraRig : MonoBehaviour
 
                 // The removal is deferred to a coroutine, so the puller stays in the list for
                 // about one second.
-                Instance.StartCoroutine(Instance.SmoothRemoveAnchor(i, duration: 1));
+                Instance.StartCoroutine(Instance.SmoothRemoveAnchor(Instance.pullers[i], duration: 1));
                 break;
             }
         }
@@ -100,9 +102,9 @@ public class CameraRig : MonoBehaviour
     }
     
     /// <summary>
-    /// Fades the puller's weight toward zero over the duration and then removes it by index.
+    /// Fades the puller's weight toward zero over the duration and then removes it.
     /// </summary>
-    IEnumerator SmoothRemoveAnchor(int pullerID, float duration)
+    IEnumerator SmoothRemoveAnchor(CameraPuller puller, float duration)
     {
         float timer = 0;
         
@@ -110,13 +112,13 @@ public class CameraRig : MonoBehaviour
         {
             timer += Time.deltaTime;
 
-            pullers[pullerID].weight = Mathf.Lerp(pullers[pullerID].weight, 0, timer / duration);
+            puller.weight = Mathf.Lerp(puller.weight, 0, timer / duration);
 
             yield return null;
         }
 
         // delete the puller after some seconds...
-        pullers.RemoveAt(pullerID);
+        pullers.Remove(puller);
     }
 
     Vector3 initialCinemachineOffset = Vector3.zero;

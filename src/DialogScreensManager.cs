@@ -63,8 +63,9 @@ public class DialogScreensManager : MonoBehaviour {
     public void StartDialog(Dialog dialog, System.Action toDoAfter) {
         // While the defeat dialog is showing, no other dialog can replace it.
         if (currentDialog == defeatDialog) return;
-        // Replacing a running dialog drops its callback and keeps the current screen index.
+        // Replacing a running dialog drops its callback and starts from the first screen.
         currentCallback = toDoAfter;
+        currentScreenIndex = 0;
         currentDialog = dialog;
         EnableScreen();
     }

@@ -31,13 +31,13 @@ public class GameSave
     public static void Save()
     {
         string json = JsonUtility.ToJson(Current);
-        // The file is stored under Application.dataPath.
-        File.WriteAllText(Application.dataPath + "/" + SAVE_FILE, json);
+        // The file is stored under Application.persistentDataPath, since the game data folder may be read-only.
+        File.WriteAllText(Application.persistentDataPath + "/" + SAVE_FILE, json);
     }
 
     public static void Load()
     {
-        var path = Application.dataPath + "/" + SAVE_FILE;
+        var path = Application.persistentDataPath + "/" + SAVE_FILE;
 
         // When no file exists, a new default save is created and written, with the tutorial
         // enabled.

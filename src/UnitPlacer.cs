@@ -125,6 +125,8 @@ public class UnitPlacer : MonoBehaviour {
 
         for(var i = 0; i < icons.Count; i++) {
             var icon = icons[i];
+            // Icons of units the level does not offer are hidden and cannot be hovered.
+            if (!icon.gameObject.activeSelf) continue;
             
             // Unaffordable icons are dimmed to half alpha and skipped for hit testing.
             if (items[i].price > GameManager.Credits) {

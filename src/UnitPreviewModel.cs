@@ -14,6 +14,7 @@ public class UnitPreviewModel : MonoBehaviour {
     private MeshRenderer[] meshes;
 
     public bool Overlapping { get; private set; }
+    private int overlappedUnits;
 
     // Start is called before the first frame update
     void Start() {
@@ -49,13 +50,13 @@ public class UnitPreviewModel : MonoBehaviour {
     private void OnTriggerEnter(Collider other) {
         // unitsLayer is a bitmask, and the shift turns the layer index into its bit.
         if (((1 << other.gameObject.layer) & unitsLayer) != 0) {
-            Overlapping = true;
+            Overlapping = ++overlappedUnits > 0;
         }
     }
 
     private void OnTriggerExit(Collider other) {
         if (((1 << other.gameObject.layer) & unitsLayer) != 0) {
-            Overlapping = false;
+            Overlapping = --overlappedUnits > 0;
         }
     }
 }

@@ -130,7 +130,7 @@ namespace UnityEngine
 
         public Vector3 position
         {
-            get => parentTransform is null ? localPosition : parentTransform.position + parentTransform.rotation * localPosition;
+            get => destroyed ? throw new MissingReferenceException("The Transform has been destroyed") : parentTransform is null ? localPosition : parentTransform.position + parentTransform.rotation * localPosition;
             set => localPosition = parentTransform is null ? value : parentTransform.InverseTransformPoint(value);
         }
 
@@ -193,6 +193,12 @@ namespace UnityEngine
     {
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
+    }
+
+    /// <summary>Thrown, as in Unity, on reading a destroyed object's position.</summary>
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
     }
 
     public static class Time

@@ -16,7 +16,7 @@ namespace UnityEngine
     {
         public const int ScreenWidth = 1920, ScreenHeight = 1080;
         public static TextWriter Out = Console.Out;
-        public static string DataPath;
+        public static string PersistentDataPath;
         public static bool QuitRequested;
         public static readonly Dictionary<int, Action> Scenes = new();
         public static readonly Dictionary<string, int> Layers = new() { ["Default"] = 0 };
@@ -168,6 +168,7 @@ namespace UnityEngine
         internal static void DestroyNow(GameObject go)
         {
             foreach (var child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
+            foreach (var b in go.components.OfType<Behaviour>().Where(b => b.Live).ToArray()) Send(b, "OnDisable");
             go.destroyed = true;
             foreach (var c in go.components) c.destroyed = true;
             objects.Remove(go);
@@ -277,7 +278,8 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static string dataPath => Host.DataPath ?? AppContext.BaseDirectory.TrimEnd('/', '\\');
+        public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
+        public static string persistentDataPath => Host.PersistentDataPath ?? dataPath;
         public static void Quit() => Host.QuitRequested = true;
     }
 

@@ -9,11 +9,11 @@ public class GameSaveTests
     [Fact]
     public void LoadCreatesDefaultSaveAndUpdateWritesAtOnce()
     {
-        Host.DataPath = Directory.CreateTempSubdirectory().FullName;
+        Host.PersistentDataPath = Directory.CreateTempSubdirectory().FullName;
 
         GameSave.Load();
         Assert.True(GameSave.Current.playTutorial);
-        Assert.Contains("\"playTutorial\":true", File.ReadAllText(Host.DataPath + "/save.json"));
+        Assert.Contains("\"playTutorial\":true", File.ReadAllText(Host.PersistentDataPath + "/save.json"));
 
         GameSave.Update(x => x.level = 1);
         GameSave.Current = null;

@@ -26,6 +26,21 @@ public class SceneryTests
     }
 
     [Fact]
+    public void AnchorsLeavingTogetherAreBothRemovedAndADestroyedOneIsSkipped()
+    {
+        var play = Play.Level0();
+        var pullers = (IList)typeof(CameraRig).GetField("pullers", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Play.All<CameraRig>().Single());
+        var (a, b) = (new GameObject("A").AddComponent<CameraAnchor>(), new GameObject("B").AddComponent<CameraAnchor>());
+        Assert.Equal(3, pullers.Count);
+        a.enabled = false;
+        Object.Destroy(b.gameObject);
+        play.Do("wait 0.1", "mouse 1300 540", "wait 0.5");
+        Assert.True(Play.Find("Camera Anchor").transform.position.x > 1);
+        play.Do("wait 0.6");
+        Assert.Single(pullers);
+    }
+
+    [Fact]
     public void ZoomMovesTheFollowOffsetFromTheFirstOffset()
     {
         var play = Play.Level0();

@@ -25,7 +25,9 @@ public class UnitTests
     public void PlacingRules()
     {
         var play = Play.Level0();
-        play.Do("mouse 780 80", "down", "mouse 960 540", "wait 1");
+        play.Do("mouse 900 80", "down", "wait 0.1");
+        Assert.Null(Play.Find("Bomb Thrower Preview"));
+        play.Do("up", "mouse 780 80", "down", "mouse 960 540", "wait 1");
         Assert.Equal("Valid", Play.Find("Crossbow Preview").GetComponent<MeshRenderer>().materials[0].name);
         Assert.Contains("[Credits] $50", play.Do("up", "wait 0.1"));
         Assert.Null(Play.Find("Crossbow Preview"));
@@ -44,6 +46,14 @@ public class UnitTests
         play.Do("mouse 1140 80", "wait 0.1", "down", "wait 0.1");
         Assert.Equal(0.5f, Play.Find("Cauldron Icon").GetComponent<Image>().color.a);
         Assert.Null(Play.Find("Cauldron Preview"));
+
+        // Leaving one of two touched units still overlaps the other.
+        GameManager.GetCredits(100);
+        play.Place(780, 1004, 540);
+        play.Do("mouse 780 80", "down", "mouse 982 540", "wait 1", "mouse 940 540", "wait 1");
+        Assert.Equal("Invalid", Play.Find("Crossbow Preview").GetComponent<MeshRenderer>().materials[0].name);
+        play.Do("up", "wait 0.1");
+        Assert.Equal(50, GameManager.Credits);
     }
 
     [Fact]
@@ -118,10 +128,10 @@ public class UnitTests
         Assert.True(play.Until(() => Play.Find("Explosion"), 10));
         var explosion = Play.Find("Explosion").transform;
         var (at, decal) = (explosion.position, explosion.GetComponentsInChildren<Transform>()[1]);
-        var before = Play.All<Enemy>().ToDictionary(e => e, e => e.health);
+        var before = Play.All<Enemy>().ToDictionary(e => e, e => (e.health, e.transform.position));
         play.Do("wait 0.0167");
-        foreach (var (enemy, health) in before)
-            Assert.Equal(Vector3.Distance(enemy.transform.position, at) < 3 ? health - 15 : health, enemy.health, 3);
+        foreach (var (enemy, (health, position)) in before)
+            Assert.Equal(Vector3.Distance(position, at) < 3 ? health - 15 : health, enemy.health, 3);
         play.Do("wait 1.9");
         Assert.True(explosion);
         play.Do("wait 0.2");

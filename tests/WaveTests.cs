@@ -42,7 +42,9 @@ public class WaveTests
     [Fact]
     public void OnlyTheFirstHitShowsTheDamageDialogAndTheBarEases()
     {
-        var play = Play.Level0();
+        // The damage dialog replaces the introduction on its second screen and starts from its first.
+        var play = new Play();
+        play.Do("click new", "wait 1", "key E");
         var shown = play.Do("key P", "wait 12.2");
         var bar = Play.Find("Lives Bar").GetComponent<UnityEngine.UI.Image>();
         Assert.InRange(bar.fillAmount, 0.81f, 0.99f);
