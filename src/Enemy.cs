@@ -62,7 +62,7 @@ public class Enemy : MonoBehaviour, IDamagable {
         EnemiesManager.OnEnemyDied();
         isDead = true;
         
-        GameManager.GetCredits(price);
+        GameManager.AddCredits(price);
     }
 
     private void DealDamage() {

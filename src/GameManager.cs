@@ -69,7 +69,7 @@ public class GameManager : MonoBehaviour
 
         // Saved credits carry over and the level's starting credits are added on top.
         Credits = 0;
-        GetCredits(GameSave.Current.credits + currentLevelProfile.startingCredits);
+        AddCredits(GameSave.Current.credits + currentLevelProfile.startingCredits);
 
         waveDisplayLabel.text = "";
         enemiesRemainingLabel.text = "";
@@ -280,7 +280,7 @@ public class GameManager : MonoBehaviour
 
     #region Credits
 
-    public static void GetCredits(int amount)
+    public static void AddCredits(int amount)
     {
         // Negative amounts are rejected, so Credits only goes up here and only goes down through
         // RemoveCredits.

@@ -69,7 +69,7 @@ public class SceneryTests
     public void CopyTextFollowsTheCreditsLabel()
     {
         var play = Play.Level0();
-        GameManager.GetCredits(7);
+        GameManager.AddCredits(7);
         Assert.Contains("[Credits Copy] $107", play.Do("wait 0.1"));
     }
 

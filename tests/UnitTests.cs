@@ -48,7 +48,7 @@ public class UnitTests
         Assert.Null(Play.Find("Cauldron Preview"));
 
         // Leaving one of two touched units still overlaps the other.
-        GameManager.GetCredits(100);
+        GameManager.AddCredits(100);
         play.Place(780, 1004, 540);
         play.Do("mouse 780 80", "down", "mouse 982 540", "wait 1", "mouse 940 540", "wait 1");
         Assert.Equal("Invalid", Play.Find("Crossbow Preview").GetComponent<MeshRenderer>().materials[0].name);

@@ -128,7 +128,7 @@ public class WaveTests
     public void NegativeCreditsAndUnknownEnemiesThrow()
     {
         Play.Level0();
-        Assert.Throws<Exception>(() => GameManager.GetCredits(-1));
+        Assert.Throws<Exception>(() => GameManager.AddCredits(-1));
         Assert.Throws<Exception>(() => GameManager.RemoveCredits(-1));
         var e = Assert.Throws<Exception>(() => EnemiesManager.SpawnEnemy("Dragon", MapManager.GetPath(0)));
         Assert.Equal("There is no 'Dragon' enemy registered in the EnemiesManager", e.Message);
