@@ -20,7 +20,7 @@ public class Projectile : MonoBehaviour {
     private bool launched;
 
     // Gravity
-    private const bool LOW_ARC = false;
+    private const bool HIGH_ARC = false;
     private float gravity;
 
     void Awake() {
@@ -50,7 +50,7 @@ public class Projectile : MonoBehaviour {
         speed = initialSpeed;
 
         // считаем баллистическую скорость
-        velocity = CalculateBallisticVelocity(transform.position, destination, speed, LOW_ARC);
+        velocity = CalculateBallisticVelocity(transform.position, destination, speed, HIGH_ARC);
         if (velocity.sqrMagnitude > 0.001f)
             transform.rotation = Quaternion.LookRotation(velocity);
         
@@ -97,7 +97,7 @@ public class Projectile : MonoBehaviour {
         float deltaY = toTarget.y;
 
         float v2 = launchSpeed * launchSpeed;
-        float g = (float)gravity;
+        float g = gravity;
 
         // Если цель почти рядом — прямо по направлению
         if (distance < 0.0001f) {
