@@ -39,12 +39,12 @@ public class CameraRig : MonoBehaviour
 
         // Each puller adds position times weight, so a weight of 2 counts twice as much as a
         // weight of 1.
-        foreach (var anchor in pullers)
+        foreach (var puller in pullers)
         {
             // A destroyed target stays listed while it fades out, and adds nothing.
-            if (!anchor.target) continue;
-            position += anchor.target.position * anchor.weight;
-            totalWeight += anchor.weight;
+            if (!puller.target) continue;
+            position += puller.target.position * puller.weight;
+            totalWeight += puller.weight;
         }
 
         Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
