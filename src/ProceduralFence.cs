@@ -32,8 +32,6 @@ public class ProceduralFence : MonoBehaviour
 	Matrix4x4 ConstructModifiersMatrix(ProceduralFenceMeshModifier modifier) => 
 		Matrix4x4.TRS(modifier.translation, Quaternion.Euler (modifier.rotation), modifier.scale);
 
-	#region Rendering
-
 	// Update segments transforms
 	void GenerateWalls ()
 	{
@@ -58,22 +56,18 @@ public class ProceduralFence : MonoBehaviour
 	{
 		// Widths under 0.01 are rejected so the segment count and scale never divide by a value
 		// close to zero.
-		float localMeshWidth = meshWidth;
-		Transform pointA = wall.pointA;
-		Transform pointB = wall.pointB;
-
 		// are points correctly formatted?
-		if (localMeshWidth < 0.01f)
+		if (meshWidth < 0.01f)
 		{
 			return;
 		}
 
-		if (pointA == null)
+		if (wall.pointA == null)
 		{
 			return;
 		}
 
-		if (pointB == null)
+		if (wall.pointB == null)
 		{
 			return;
 		}
@@ -89,9 +83,9 @@ public class ProceduralFence : MonoBehaviour
 		float dist = Vector3.Distance (start, end);
 
 		// calculate the number of segments to be as close to min width as possible
-		int segmentCount = Mathf.Max ((int)((dist + localMeshWidth * 0.5f) / localMeshWidth), 1);
+		int segmentCount = Mathf.Max ((int)((dist + meshWidth * 0.5f) / meshWidth), 1);
 		// recalculate that length so that there are 'segmentCount' that fit the length + overlap
-		float adjustedSegmentLength = (dist - localMeshWidth * segmentCount) / segmentCount + localMeshWidth; 
+		float adjustedSegmentLength = (dist - meshWidth * segmentCount) / segmentCount + meshWidth; 
 
 		// for every segment:
 		for (int i = 0; i < segmentCount; i++)
@@ -102,7 +96,7 @@ public class ProceduralFence : MonoBehaviour
 			Vector3 center = (from + to) / 2;
 
 			// what should this segment's z scale be?
-			float scale = Vector3.Distance (from, to) / localMeshWidth;
+			float scale = Vector3.Distance (from, to) / meshWidth;
 
 			// generate a matrix to the transform the segment to the location and orientation we want
 			// and add it to the segment matrices list
@@ -155,8 +149,6 @@ public class ProceduralFence : MonoBehaviour
 		Gizmos.matrix = wallMatrix;
 		Gizmos.DrawCube(Vector3.zero, Vector3.one);
 	}
-
-	#endregion
 
 #endregion
 
