@@ -52,7 +52,7 @@ public class Enemy : MonoBehaviour, IDamagable {
         // the credits and enemy count.
         if (isDead) {
             return;
-        };
+        }
         
         onDeathAction?.Invoke();
         
